@@ -182,12 +182,12 @@ public class AdvertManager : SingletonBaseBehavior<AdvertManager>
 
 					case ShowResult.Finished:
 						if(OnAdShown != null)
-							OnAdShown(sender, new AdSuccessMessage(true, zoneId));
+							OnAdShown(sender, new AdSuccessMessage(false, zoneId));
 						break;
 
 					case ShowResult.Skipped:
 						if(OnAdShown != null)
-							OnAdShown(sender, new AdSuccessMessage(false, zoneId));
+							OnAdShown(sender, new AdSuccessMessage(true, zoneId));
 						break;
 
 					default:

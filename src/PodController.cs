@@ -434,8 +434,8 @@ public class PodController : MonoBehaviour
 			if (child.name.Equals(podName))
 			{
 				child.gameObject.SetActive(true);
-				// A reused child does not set _podracer, so Explode will not call Kill on it.
-				SetCameraTarget(child.GetComponent<Podracer>());
+				_podracer = child.GetComponent<Podracer>();
+				SetCameraTarget(_podracer);
 				return;
 			}
 			else if (child.gameObject.activeInHierarchy)

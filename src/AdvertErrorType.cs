@@ -1,0 +1,6 @@
+public enum AdvertErrorType
+{
+	Unknown,
+	FailedToLoad,
+	FailedToShow
+}
