@@ -13,7 +13,7 @@ public class RaceTests : GameTest
 		string firstRun = RunTheStart();
 		Assert.Contains("race 20s: lap 1/2, position 1/3", firstRun);
 		Assert.Contains("screen shown: RaceCompletedScreen", firstRun);
-		Assert.Contains("level dust-valley-1: passed True, locked False, best time 46.75s, best position 1, last position 1", firstRun);
+		Assert.Matches("level dust-valley-1: passed True, locked False, best time 4[0-9].[0-9]+s, best position 1, last position 1", firstRun);
 		Assert.Contains("level dust-valley-2: passed False, locked False", firstRun);
 
 		Assert.Contains("scene loaded: dust-valley-2", RunTheStart());

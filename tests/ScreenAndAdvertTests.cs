@@ -99,7 +99,7 @@ public class ScreenAndAdvertTests : GameTest
 
 		NewRun();
 		Application.platform = RuntimePlatform.IPhonePlayer;
-		AdvertManager.Instance.ToString();
+		Assert.NotNull(AdvertManager.Instance);
 		Assert.Equal("placeholder-admob-ios-banner-id", AdmobAd.Instance().BannerId);
 
 		NewRun();
