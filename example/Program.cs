@@ -95,7 +95,7 @@ public static class Program
 
 		VehicleSelect vehicleSelect = UnityEngine.Object.FindObjectOfType<VehicleSelect>();
 		if (vehicleSelect != null)
-			vehicleSelect.OnVehicleSelected += vehicle => Console.WriteLine("vehicle selected: {0}{1}", vehicle.Prefab.name, vehicle.Locked ? " (locked)" : string.Empty);
+			vehicleSelect.OnVehicleSelected += vehicle => Console.WriteLine("vehicle selected: {0} ({1})", vehicle.Prefab.name, vehicle.Locked ? "locked" : "unlocked");
 
 		if (_raceManager == null)
 			return;

@@ -114,10 +114,6 @@ namespace UnityEngine
 
 		private readonly Transform _transform;
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name) : this(name, true)
 		{
 		}
@@ -185,11 +181,6 @@ namespace UnityEngine
 			return _components.Where(c => !c._destroyed).OfType<T>().FirstOrDefault();
 		}
 
-		public Component GetComponent(Type type)
-		{
-			return _components.FirstOrDefault(c => !c._destroyed && type.IsInstanceOfType(c));
-		}
-
 		public void SetActive(bool value)
 		{
 			if (_activeSelf == value)
@@ -225,11 +216,6 @@ namespace UnityEngine
 		public T GetComponent<T>()
 		{
 			return _gameObject.GetComponent<T>();
-		}
-
-		public Component GetComponent(Type type)
-		{
-			return _gameObject.GetComponent(type);
 		}
 	}
 
@@ -701,6 +687,8 @@ namespace UnityEngine
 				{
 					if (_buildDepth == 0)
 						Awaken(behaviour);
+					else
+						_pendingAwake.Add(behaviour);
 				}
 				else if (behaviour._awoken && behaviour.enabled)
 				{

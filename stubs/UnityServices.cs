@@ -15,8 +15,6 @@ namespace UnityEngine
 	public enum RuntimePlatform
 	{
 		LinuxPlayer,
-		WindowsPlayer,
-		OSXPlayer,
 		Android,
 		IPhonePlayer
 	}
@@ -288,11 +286,8 @@ namespace UnityEngine
 	{
 		None,
 		Escape,
-		Space,
-		Return,
 		P,
 		R,
-		UpArrow,
 		DownArrow,
 		RightArrow,
 		LeftArrow
