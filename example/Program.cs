@@ -117,8 +117,11 @@ public static class Program
 			return;
 
 		int second = (int)_raceManager.Timer.TimeSpan.TotalSeconds;
+		if (second == _lastReportedSecond)
+			return;
+
 		var screen = Scenes.Get<CircuitRaceStatsScreen>(_raceManager, "_inGameScreen");
-		if (second == _lastReportedSecond || Scenes.Get<Text>(screen, "_lapText").text.Length == 0)
+		if (Scenes.Get<Text>(screen, "_lapText").text.Length == 0)
 			return;
 
 		_lastReportedSecond = second;

@@ -463,7 +463,7 @@ namespace UnityEngine
 		private static readonly List<Object> _pendingDestroy = new List<Object>();
 		private static readonly List<MonoBehaviour> _pendingAwake = new List<MonoBehaviour>();
 		private static readonly List<KeyValuePair<string, Action>> _scenes = new List<KeyValuePair<string, Action>>();
-		private static readonly Dictionary<string, MethodInfo> _messages = new Dictionary<string, MethodInfo>();
+		private static readonly Dictionary<Tuple<Type, string, int>, MethodInfo> _messages = new Dictionary<Tuple<Type, string, int>, MethodInfo>();
 		private static readonly List<Exception> _loggedExceptions = new List<Exception>();
 		internal static readonly List<Collider> _colliders = new List<Collider>();
 
@@ -790,13 +790,11 @@ namespace UnityEngine
 			{
 				for (Type type = pair.Key.GetType(); type != typeof(Component); type = type.BaseType)
 				{
-					foreach (FieldInfo field in type.GetFields(DeclaredMembers))
-					{
-						if (type == typeof(MonoBehaviour))
-							continue;
+					if (type == typeof(MonoBehaviour))
+						continue;
 
+					foreach (FieldInfo field in type.GetFields(DeclaredMembers))
 						field.SetValue(pair.Value, Remap(field.GetValue(pair.Key), copies));
-					}
 				}
 
 				Added((Component)pair.Value);
@@ -903,7 +901,7 @@ namespace UnityEngine
 		internal static void Send(MonoBehaviour behaviour, string message, object argument = null)
 		{
 			int count = argument == null ? 0 : 1;
-			string key = behaviour.GetType().FullName + "." + message + count;
+			Tuple<Type, string, int> key = Tuple.Create(behaviour.GetType(), message, count);
 			MethodInfo method;
 			if (!_messages.TryGetValue(key, out method))
 			{

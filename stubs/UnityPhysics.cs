@@ -168,11 +168,9 @@ namespace UnityEngine
 			velocity = Time.deltaTime > 0 ? (transform.position - start) / Time.deltaTime : Vector3.zero;
 
 			Vector3 unused;
-			foreach (Collider trigger in others.Where(c => c.isTrigger))
+			var overlapping = new HashSet<Collider>(others.Where(c => c.isTrigger && Physics.Overlap(this, c, out unused)));
+			foreach (Collider trigger in overlapping)
 			{
-				if (!Physics.Overlap(this, trigger, out unused))
-					continue;
-
 				string message = _triggersInside.Add(trigger) ? "OnTriggerEnter" : "OnTriggerStay";
 				Physics.SendToAll(gameObject, message, trigger);
 				Physics.SendToAll(trigger.gameObject, message, this);
@@ -180,7 +178,7 @@ namespace UnityEngine
 
 			foreach (Collider trigger in _triggersInside.ToArray())
 			{
-				if (trigger.TakesPart && Physics.Overlap(this, trigger, out unused))
+				if (trigger.TakesPart && overlapping.Contains(trigger))
 					continue;
 
 				_triggersInside.Remove(trigger);
