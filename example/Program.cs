@@ -9,8 +9,8 @@ using UnityEngine.UI;
 /// <summary>
 /// The start: does Unity's part. It loads the main menu, then reads standard input, one step a line:
 /// "&lt;seconds&gt; [word ...]". A word that is a KeyCode name is held down during those seconds; any
-/// other word is a click on the public method of that name of a component in the scene. Frames run at
-/// 60 a second.
+/// other word is a click on the public method of that name ("Method" or "Component.Method") of a
+/// component in the scene. Frames run at 60 a second.
 /// </summary>
 public static class Program
 {
@@ -61,14 +61,17 @@ public static class Program
 	}
 
 	/// <summary>
-	/// As a UI button wired to the method would: the first component in the scene that has it.
+	/// As a UI button wired to the method would: the first component in the scene that has it, or
+	/// with "Component.Method", the component of that name.
 	/// </summary>
-	private static void Click(string methodName)
+	private static void Click(string word)
 	{
+		string[] names = word.Split('.');
+		string methodName = names[names.Length - 1];
 		foreach (MonoBehaviour behaviour in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
 		{
 			MethodInfo method = behaviour.GetType().GetMethod(methodName, BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
-			if (method == null || method.DeclaringType.Assembly != typeof(RaceManager).Assembly)
+			if (method == null || method.DeclaringType.Assembly != typeof(RaceManager).Assembly || (names.Length > 1 && behaviour.GetType().Name != names[0]))
 				continue;
 
 			Console.WriteLine("click: {0}.{1}", behaviour.GetType().Name, methodName);
@@ -84,7 +87,7 @@ public static class Program
 			return;
 		}
 
-		Console.WriteLine("unknown word skipped: {0}", methodName);
+		Console.WriteLine("unknown word skipped: {0}", word);
 	}
 
 	private static void HandleSceneLoaded(string sceneName)

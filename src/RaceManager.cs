@@ -75,6 +75,17 @@ public class RaceManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The pause input stands for the in-game screen's pause button.
+	/// </summary>
+	private void Update()
+	{
+		if (_inGameScreen.IsActive && SingletonBaseBehavior<InputManager>.Instance.CurrentGameInput.Pause)
+		{
+			Pause();
+		}
+	}
+
+	/// <summary>
 	/// The position freezes once the race finishes or the player crashes.
 	/// </summary>
 	private void LateUpdate()

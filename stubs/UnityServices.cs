@@ -62,7 +62,7 @@ namespace UnityEngine
 	/// </summary>
 	public static class PlayerPrefs
 	{
-		private static string _filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "unity-stand-in", "PlayerPrefs.json");
+		private static string _filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), "unity-stand-in", "PlayerPrefs.json");
 		private static Store _store;
 
 		public static string FilePath

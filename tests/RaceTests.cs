@@ -11,9 +11,11 @@ public class RaceTests : GameTest
 	public void TheStartDrivesTwoLapsToTheFinishAndTheNextRunStartsOnTheSecondLevel()
 	{
 		string firstRun = RunTheStart();
-		Assert.Contains("race 20s: lap 1/2, position 1/3", firstRun);
+		Assert.Contains("race 19s: lap 1/2, position 1/3", firstRun);
+		Assert.Contains("race 20s: lap 2/2, position 1/3", firstRun);
+		Assert.DoesNotMatch("position [23]/3", firstRun);
 		Assert.Contains("screen shown: RaceCompletedScreen", firstRun);
-		Assert.Matches("level dust-valley-1: passed True, locked False, best time 4[0-9].[0-9]+s, best position 1, last position 1", firstRun);
+		Assert.Matches("level dust-valley-1: passed True, locked False, best time 3[0-9].[0-9]+s, best position 1, last position 1", firstRun);
 		Assert.Contains("level dust-valley-2: passed False, locked False", firstRun);
 
 		Assert.Contains("scene loaded: dust-valley-2", RunTheStart());
@@ -23,13 +25,13 @@ public class RaceTests : GameTest
 	public void ALapCountsOnlyAtTheLapLineAfterTheHalfwayPoint()
 	{
 		PodController pod = StartRace().PodController;
-		Place(pod, 50, -10);
+		Place(pod, -50, -38);
 		Assert.Equal(1, pod.CurrentLap);
 
-		Place(pod, -50, 0);
-		Place(pod, 50, -10);
-		Place(pod, 50, -20);
-		Place(pod, 50, -10);
+		Place(pod, 50, 0);
+		Place(pod, -50, -38);
+		Place(pod, -50, -48);
+		Place(pod, -50, -38);
 		Assert.Equal(2, pod.CurrentLap);
 	}
 
@@ -116,15 +118,21 @@ public class RaceTests : GameTest
 	[Fact]
 	public void AiRacersAccelerateSteerAwayFromBordersAndCountLaps()
 	{
-		StartRace();
+		RaceManager race = StartRace();
 		PodAIController ai = Find<PodAIController>();
 		Seconds(1);
 		Assert.True(ai.Speed > 0);
 		Assert.InRange(ai.transform.eulerAngles.y, 0.5f, 90);
 
-		Place(ai, -50, 0);
-		Place(ai, 50, -10);
+		race.PodController.gameObject.SetActive(false);
+		Seconds(29);
+		Assert.All(UnityEngine.Object.FindObjectsOfType<PodAIController>(), racer => Assert.True(racer.CurrentLap == 2 && racer.GetComponent<CharacterController>() != null));
+
+		Place(ai, -50, -38);
 		Assert.Equal(2, ai.CurrentLap);
+		Place(ai, 50, 0);
+		Place(ai, -50, -38);
+		Assert.Equal(3, ai.CurrentLap);
 	}
 
 	[Fact]
@@ -134,7 +142,7 @@ public class RaceTests : GameTest
 		PodAIController[] ais = UnityEngine.Object.FindObjectsOfType<PodAIController>();
 		Scenes.Set(ais[1], "_yaw", 0f);
 		Place(ais[0], 0, -57);
-		Place(ais[1], 50, 57.9f);
+		Place(ais[1], 50, 58.1f);
 		Seconds(0.2f);
 		Assert.True(ais.All(ai => ai.GetComponent<CharacterController>() == null));
 	}
@@ -145,9 +153,9 @@ public class RaceTests : GameTest
 		RaceManager race = StartRace();
 		PodController pod = race.PodController;
 		PodAIController[] ais = UnityEngine.Object.FindObjectsOfType<PodAIController>();
-		Place(ais[1], 56, -12);
-		Place(pod, 50, -5);
-		Place(ais[0], 50, 45);
+		Place(ais[1], -56, -12);
+		Place(pod, -50, -5);
+		Place(ais[0], -50, 45);
 		Seconds(2 / 60f);
 		Assert.Equal(2, race.PlayerPosition);
 		Assert.Equal(new[] { "2", "1", "3", "2" }, new[] { "_positionText", "_lapText", "_racerCount", "_totalLapCount" }
@@ -169,12 +177,12 @@ public class RaceTests : GameTest
 			Scenes.Set(racer, "_currentWaypoint", race.Waypoints[0]).enabled = false;
 
 		Scenes.Set(pod, "_currentWaypoint", race.Waypoints[1]);
-		pod.transform.position = new Vector3(30, 1, 50);
+		pod.transform.position = new Vector3(-30, 1, 50);
 
 		Assert.Equal(2, PositionWith(race, ai, 2, race.Waypoints[0], 0));
 		Assert.Equal(2, PositionWith(race, ai, 1, race.Waypoints[2], 0));
-		Assert.Equal(2, PositionWith(race, ai, 1, race.Waypoints[1], 20));
-		Assert.Equal(1, PositionWith(race, ai, 1, race.Waypoints[1], 40));
+		Assert.Equal(2, PositionWith(race, ai, 1, race.Waypoints[1], -20));
+		Assert.Equal(1, PositionWith(race, ai, 1, race.Waypoints[1], -40));
 	}
 
 	[Fact]
@@ -244,7 +252,7 @@ public class RaceTests : GameTest
 			Scenes.Set(Find<PodAIController>(), "_currentLap", 4);
 
 		Scenes.Set(race.PodController, "_currentLap", 2, "_isNextLapValid", true);
-		Place(race.PodController, 50, -10);
+		Place(race.PodController, -50, -38);
 		Assert.True(Scenes.Get<BaseScreen>(race, "_raceCompletedScreen").IsActive);
 		return race.DidPlayerPassLevel;
 	}

@@ -83,6 +83,20 @@ public class ScreenAndAdvertTests : GameTest
 	}
 
 	[Fact]
+	public void APauseKeyPausesTheRaceOnlyOnceItHasStarted()
+	{
+		Application.LoadLevel("dust-valley-1");
+		RaceManager race = Find<RaceManager>();
+		PressForAFrame(KeyCode.P);
+		Seconds(3.1f);
+		Assert.Equal(1, Time.timeScale);
+
+		PressForAFrame(KeyCode.Escape);
+		Assert.Equal(0, Time.timeScale);
+		Assert.True(Scenes.Get<BaseScreen>(race, "_pauseScreen").IsActive);
+	}
+
+	[Fact]
 	public void AdmobIsSetUpOnAndroidAndIPhoneOnlyAndReportsItsInterstitial()
 	{
 		Application.platform = RuntimePlatform.Android;
@@ -142,5 +156,12 @@ public class ScreenAndAdvertTests : GameTest
 		}
 
 		Assert.Equal(new[] { "FailedToLoad", "FailedToShow", "finished", "skipped", "FailedToShow" }, results);
+	}
+
+	private static void PressForAFrame(KeyCode key)
+	{
+		Input.SetKey(key, true);
+		Seconds(1 / 60f);
+		Input.SetKey(key, false);
 	}
 }
