@@ -14,7 +14,7 @@ public class AdvertManager : SingletonBaseBehavior<AdvertManager>
 	public bool IsUnityAdSupported
 	{
 		// The check needs platform support, the flag and a non-empty app id, all three.
-		get { return Advertisement.isSupported && _advertData.ShowUnityAdvert && !string.IsNullOrEmpty(_advertData.UnityAdAppId); }
+		get { return Advertisement.isSupported && _advertData != null && _advertData.ShowUnityAdvert && !string.IsNullOrEmpty(_advertData.UnityAdAppId); }
 	}
 
 	[fsIgnore]
@@ -22,6 +22,9 @@ public class AdvertManager : SingletonBaseBehavior<AdvertManager>
 	{
 		get
 		{
+			if (_advertData == null)
+				return false;
+
 			// Only Android and iPhone players can return true, so every other platform, the editor
 			// included, reports no Admob support.
 			if(Application.platform == RuntimePlatform.Android && _advertData.ShowAdmobAdvertOnAndroid && !string.IsNullOrEmpty(_advertData.AdmobAndroidBannerId))
@@ -39,6 +42,9 @@ public class AdvertManager : SingletonBaseBehavior<AdvertManager>
 	{
 		get
 		{
+			if (_advertData == null)
+				return false;
+
 			if(Application.platform == RuntimePlatform.Android && _advertData.ShowAdmobAdvertOnAndroid && !string.IsNullOrEmpty(_advertData.AdmobAndroidInterstitialId))
 				return true;
 
@@ -153,11 +159,14 @@ public class AdvertManager : SingletonBaseBehavior<AdvertManager>
 		if (Time.time - _lastTimeAdShown < _interstialAdShownDelay)
 			return;
 		
-		_lastTimeAdShown = Time.time;
-
 		if(!Advertisement.IsReady ())
+		{
 			if(OnAdFailed != null)
 				OnAdFailed(sender, new AdErroMessage(AdvertErrorType.FailedToLoad));
+			return;
+		}
+
+		_lastTimeAdShown = Time.time;
 
 		Advertisement.Show ();
 	}
@@ -168,8 +177,11 @@ public class AdvertManager : SingletonBaseBehavior<AdvertManager>
 	public void ShowUnityAdvertisement(object sender, string zoneId)
 	{
 		if (!Advertisement.IsReady (zoneId))
+		{
 			if(OnAdFailed != null)
 				OnAdFailed(sender, new AdErroMessage(AdvertErrorType.FailedToLoad, zoneId));
+			return;
+		}
 
 		Advertisement.Show (zoneId, new ShowOptions{ 
 			resultCallback = result => {

@@ -17,13 +17,13 @@ public class GyroscopeGameInput : BaseGameInput
 	[fsIgnore]
 	public override bool Respawn
 	{
-		get { return TouchInputButton.GetButtonDown("Respawn"); }
+		get { return TouchInputButton.GetButtonPressed("Respawn"); }
 	}
 
 	[fsIgnore]
 	public override bool Pause
 	{
-		get { return TouchInputButton.GetButtonDown("Pause") || Input.GetKeyDown(KeyCode.Escape); }
+		get { return TouchInputButton.GetButtonPressed("Pause") || Input.GetKeyDown(KeyCode.Escape); }
 	}
 
 	[fsIgnore]

@@ -14,7 +14,7 @@ public class KeyboardGameInput : BaseGameInput
 	[fsIgnore]
 	public override bool Respawn
 	{
-		get { return Input.GetKeyDown(KeyCode.R) || TouchInputButton.GetButtonDown("Respawn"); }
+		get { return Input.GetKeyDown(KeyCode.R) || TouchInputButton.GetButtonPressed("Respawn"); }
 	}
 
 	[fsIgnore]
@@ -23,7 +23,7 @@ public class KeyboardGameInput : BaseGameInput
 		get
 		{
 			return Input.GetKeyDown(KeyCode.P) || Input.GetKeyDown(KeyCode.Escape) ||
-				TouchInputButton.GetButtonDown("Pause");
+				TouchInputButton.GetButtonPressed("Pause");
 		}
 	}
 

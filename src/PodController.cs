@@ -168,6 +168,9 @@ public class PodController : MonoBehaviour
 
 		// The exit is confirmed later rather than now, because exiting one zone collider may be
 		// followed immediately by staying in a neighbouring one.
+		if (_deathZoneExitCoroutine != null)
+			_deathZoneExitCoroutine.Stop();
+
 		_deathZoneExitCoroutine = RuntimeUtils.Run.Coroutine(CheckExitedDeathZone());
 	}
 
@@ -339,12 +342,14 @@ public class PodController : MonoBehaviour
 			{
 				Vector3 direction = transform.TransformDirection(Vector3.right + Vector3.forward);
 				RaycastHit rayHit;
-				Physics.Raycast(transform.position + transform.TransformDirection(Vector3.right), direction, out rayHit, 10f);
+				if (!Physics.Raycast(transform.position + transform.TransformDirection(Vector3.right), direction, out rayHit, 10f))
+					rayHit.distance = 10f;
 				Vector3 direction1 = transform.TransformDirection(Vector3.left + Vector3.forward);
 				RaycastHit rayHit1;
-				Physics.Raycast(transform.position + transform.TransformDirection(Vector3.left), direction1, out rayHit1, 10f);
+				if (!Physics.Raycast(transform.position + transform.TransformDirection(Vector3.left), direction1, out rayHit1, 10f))
+					rayHit1.distance = 10f;
 				// The bounce goes toward the side with more free space, measured by two diagonal
-				// rays 10 units long. A ray that hits nothing reports a distance of 0.
+				// rays 10 units long. A ray that hits nothing counts as the full 10 units free.
 				if (rayHit.distance > rayHit1.distance)
 				{
 					_collisionMovement = (direction + _collisionDirection * 4f) * (_speed * 0.0005f / 12f);
@@ -429,6 +434,7 @@ public class PodController : MonoBehaviour
 		string podName = vehicleSelectData.Vehicles[index].Prefab.name;
 		// An existing child with the selected prefab's name is reused, and other active children
 		// are hidden. The prefab is instantiated only when no child matches.
+		bool isReused = false;
 		foreach (Transform child in _podContainer)
 		{
 			if (child.name.Equals(podName))
@@ -436,12 +442,17 @@ public class PodController : MonoBehaviour
 				child.gameObject.SetActive(true);
 				_podracer = child.GetComponent<Podracer>();
 				SetCameraTarget(_podracer);
-				return;
+				isReused = true;
 			}
 			else if (child.gameObject.activeInHierarchy)
 			{
 				child.gameObject.SetActive(false);
 			}
+		}
+
+		if (isReused)
+		{
+			return;
 		}
 
 		GameObject newPod = (GameObject)Instantiate(vehicleSelectData.Vehicles[index].Prefab);

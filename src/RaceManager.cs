@@ -175,6 +175,7 @@ public class RaceManager : MonoBehaviour
 		
 		if (_deathZoneWarningScreen.IsActive) {
 			_deathZoneWarningScreen.Hide();
+			_deathZoneCountdownCoroutine.Stop();
 		}
 
 		_inGameScreen.Hide();

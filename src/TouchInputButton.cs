@@ -13,6 +13,12 @@ public class TouchInputButton : Button
 	[NonSerialized]
 	private static Dictionary<string, bool> _touchInputStates;
 
+	/// <summary>
+	/// Names whose current press has been read by GetButtonPressed.
+	/// </summary>
+	[NonSerialized]
+	private static readonly HashSet<string> _readPresses = new HashSet<string>();
+
 	[NonSerialized]
 	private string _inputName;
 
@@ -31,6 +37,15 @@ public class TouchInputButton : Button
 		return _touchInputStates[buttonName];
 	}
 
+	/// <summary>
+	/// True at the first read during each press, for actions such as pause that must not repeat while
+	/// the button is held.
+	/// </summary>
+	public static bool GetButtonPressed(string buttonName)
+	{
+		return GetButtonDown(buttonName) && _readPresses.Add(buttonName.ToLower());
+	}
+
 	public static bool GetButtonUp(string buttonName)
 	{
 		return !GetButtonDown(buttonName);
@@ -41,7 +56,7 @@ public class TouchInputButton : Button
 		if (_touchInputStates == null)
 			return;
 
-		foreach (string key in _touchInputStates.Keys)
+		foreach (string key in new List<string>(_touchInputStates.Keys))
 		{
 			_touchInputStates[key] = false;
 		}
@@ -70,6 +85,7 @@ public class TouchInputButton : Button
 	public override void OnPointerDown(PointerEventData eventData)
 	{
 		_touchInputStates[_inputName] = true;
+		_readPresses.Remove(_inputName);
 		base.OnPointerDown(eventData);
 	}
 
@@ -86,6 +102,7 @@ public class TouchInputButton : Button
 	public override void OnPointerEnter(PointerEventData eventData)
 	{
 		_touchInputStates[_inputName] = true;
+		_readPresses.Remove(_inputName);
 		base.OnPointerEnter(eventData);
 	}
 

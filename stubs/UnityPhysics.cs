@@ -194,7 +194,7 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider { get; internal set; }
-		public float distance { get; internal set; }
+		public float distance { get; set; }
 		public Vector3 point { get; internal set; }
 		public Vector3 normal { get; internal set; }
 	}

@@ -86,6 +86,18 @@ public class RaceTests : GameTest
 		Seconds(3.1f);
 		Assert.True(gameOver.IsActive);
 		Assert.True(pod.GetComponent<CharacterController>() == null);
+
+		race = StartRace();
+		pod = race.PodController;
+		pod.enabled = false;
+		StayAt(pod, 0, 57);
+		race.LapTrigger.transform.position = new Vector3(0, 2, 57);
+		Scenes.Set(pod, "_currentLap", 2, "_isNextLapValid", true);
+		StayAt(pod, 0, 57);
+		Seconds(3.1f);
+		Assert.True(Scenes.Get<BaseScreen>(race, "_raceCompletedScreen").IsActive);
+		Assert.False(Scenes.Get<BaseScreen>(race, "_gameOverScreen").IsActive);
+		Assert.True(pod.GetComponent<CharacterController>() != null);
 	}
 
 	[Fact]
@@ -97,6 +109,8 @@ public class RaceTests : GameTest
 		Assert.True(pod.transform.position.x <= 58.2f);
 
 		Assert.True(Approach(60, 20, 20, 2).IsCollidingHard);
+		pod = Approach(50, 20, 20, 2);
+		Assert.True(pod.IsCollidingHard && Scenes.Get<Vector3>(pod, "_collisionMovement").x < 0);
 
 		pod = Approach(60, 19, 60, 3);
 		Assert.False(pod.IsCollidingHard);

@@ -94,6 +94,19 @@ public class ScreenAndAdvertTests : GameTest
 		PressForAFrame(KeyCode.Escape);
 		Assert.Equal(0, Time.timeScale);
 		Assert.True(Scenes.Get<BaseScreen>(race, "_pauseScreen").IsActive);
+
+		NewRun();
+		Application.platform = RuntimePlatform.Android;
+		race = StartRace();
+		var pointer = new PointerEventData(null);
+		TouchInputButton pauseButton = new GameObject("PauseButton", typeof(TouchInputButton)).GetComponent<TouchInputButton>();
+		pauseButton.OnPointerDown(pointer);
+		Seconds(2 / 60f);
+		Assert.Equal(0, Time.timeScale);
+		race.Resume();
+		Seconds(2 / 60f);
+		pauseButton.OnPointerUp(pointer);
+		Assert.Equal(1, Time.timeScale);
 	}
 
 	[Fact]
@@ -134,10 +147,11 @@ public class ScreenAndAdvertTests : GameTest
 		Seconds(10.1f);
 		adverts.ShowUnityInterstitial(this);
 		adverts.ShowAdmobInterstitial();
-		Assert.Equal(1, failures);
+		adverts.ShowUnityInterstitial(this);
+		Assert.Equal(2, failures);
 		Seconds(10.1f);
 		adverts.ShowAdmobInterstitial();
-		Assert.Equal(2, failures);
+		Assert.Equal(3, failures);
 	}
 
 	[Fact]
@@ -155,7 +169,7 @@ public class ScreenAndAdvertTests : GameTest
 			adverts.ShowUnityAdvertisement(this, "rewardedVideo");
 		}
 
-		Assert.Equal(new[] { "FailedToLoad", "FailedToShow", "finished", "skipped", "FailedToShow" }, results);
+		Assert.Equal(new[] { "FailedToLoad", "finished", "skipped", "FailedToShow" }, results);
 	}
 
 	private static void PressForAFrame(KeyCode key)
