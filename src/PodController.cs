@@ -191,7 +191,6 @@ public class PodController : MonoBehaviour
 		// The wall normal is stored at a quarter length; it is later used for angle tests and
 		// scaled by 4 in the hard-collision push.
 		_collisionDirection = hit.normal * 0.25f;
-		float speedRatio = _speed / _maxSpeed;
 	}
 	
 	private Vector3 _normalHit;
@@ -228,11 +227,11 @@ public class PodController : MonoBehaviour
 		if (_userControlled) {
 			// Any steering past the dead zone snaps the target to full left or right (±2);
 			// analogue magnitude is ignored.
-			var value = Mathf.Abs(_input.Steering) > YawEpsilon? Mathf.Sign(_input.Steering) * 2f : 0;
-			_steerValue = SmoothLerp(_steerValue, value, _steerSmoothTime);
+			var targetSteerValue = Mathf.Abs(_input.Steering) > YawEpsilon? Mathf.Sign(_input.Steering) * 2f : 0;
+			_steerValue = SmoothLerp(_steerValue, targetSteerValue, _steerSmoothTime);
 			
-			var value1 = Mathf.Abs(_input.Steering) > RollEpsilon? Mathf.Sign(_input.Steering) * 1f : 0;
-			_roll = SmoothLerp(_roll, value1, _steerSmoothTime);
+			var targetRoll = Mathf.Abs(_input.Steering) > RollEpsilon? Mathf.Sign(_input.Steering) * 1f : 0;
+			_roll = SmoothLerp(_roll, targetRoll, _steerSmoothTime);
 		} else {
 			_steerValue = SmoothLerp(_steerValue, 0, _steerSmoothTime);
 			_roll = SmoothLerp(_roll, 0, _steerSmoothTime);
@@ -315,56 +314,56 @@ public class PodController : MonoBehaviour
 
 		if (_isColliding && !_isCollidingHard)
 		{
-			var voseAngle = Vector3.Angle(_collisionDirection, transform.TransformDirection(Vector3.left));
-			var voseAngle1 = Vector3.Angle(_collisionDirection, transform.TransformDirection(Vector3.right));
-			var angle0 = Mathf.Min(voseAngle,voseAngle1);
+			var leftAngle = Vector3.Angle(_collisionDirection, transform.TransformDirection(Vector3.left));
+			var rightAngle = Vector3.Angle(_collisionDirection, transform.TransformDirection(Vector3.right));
+			var wallAngle = Mathf.Min(leftAngle,rightAngle);
 			
 			// A glancing hit within 45° of either side scrapes along the wall; a more head-on hit
 			// either bounces above a third of max speed or stops dead.
-			if (Mathf.Abs(angle0) < 45)
+			if (Mathf.Abs(wallAngle) < 45)
 			{
-				float rot = angle0 * (_speed / _maxSpeed) * Time.deltaTime * 15f;
-				_yaw += (voseAngle < voseAngle1)?
+				float rot = wallAngle * (_speed / _maxSpeed) * Time.deltaTime * 15f;
+				_yaw += (leftAngle < rightAngle)?
 					- rot : rot;
 				
-				_speed -= _speed * (angle0 / 180f) * Time.deltaTime * 20f;
+				_speed -= _speed * (wallAngle / 180f) * Time.deltaTime * 20f;
 				_steerValue = -RollEpsilon * 5;
 				// Resetting the shared input's steering forces the player to steer again after the
 				// scrape.
-				SingletonBaseBehavior<InputManager>.Instance.CurrentGameInput.Steering = 0;
+				InputManager.Instance.CurrentGameInput.Steering = 0;
 
 				if (Mathf.Abs(_collisionRotation.z) < 0.005f)
 				{
-					_collisionRotation.z = ((voseAngle < voseAngle1)? - angle0 : angle0) / 180;
+					_collisionRotation.z = ((leftAngle < rightAngle)? - wallAngle : wallAngle) / 180;
 				}
 			}
 			else if (_speed > _maxSpeed / 3f)
 			{
-				Vector3 direction = transform.TransformDirection(Vector3.right + Vector3.forward);
-				RaycastHit rayHit;
-				if (!Physics.Raycast(transform.position + transform.TransformDirection(Vector3.right), direction, out rayHit, 10f))
-					rayHit.distance = 10f;
-				Vector3 direction1 = transform.TransformDirection(Vector3.left + Vector3.forward);
-				RaycastHit rayHit1;
-				if (!Physics.Raycast(transform.position + transform.TransformDirection(Vector3.left), direction1, out rayHit1, 10f))
-					rayHit1.distance = 10f;
+				Vector3 rightDirection = transform.TransformDirection(Vector3.right + Vector3.forward);
+				RaycastHit rightHit;
+				if (!Physics.Raycast(transform.position + transform.TransformDirection(Vector3.right), rightDirection, out rightHit, 10f))
+					rightHit.distance = 10f;
+				Vector3 leftDirection = transform.TransformDirection(Vector3.left + Vector3.forward);
+				RaycastHit leftHit;
+				if (!Physics.Raycast(transform.position + transform.TransformDirection(Vector3.left), leftDirection, out leftHit, 10f))
+					leftHit.distance = 10f;
 				// The bounce goes toward the side with more free space, measured by two diagonal
 				// rays 10 units long. A ray that hits nothing counts as the full 10 units free.
-				if (rayHit.distance > rayHit1.distance)
+				if (rightHit.distance > leftHit.distance)
 				{
-					_collisionMovement = (direction + _collisionDirection * 4f) * (_speed * 0.0005f / 12f);
+					_collisionMovement = (rightDirection + _collisionDirection * 4f) * (_speed * 0.0005f / 12f);
 					_collisionRotation.y = 1;
 				}
 				else
 				{
-					_collisionMovement = (direction1 + _collisionDirection * 4f) * (_speed * 0.0005f / 12f);
+					_collisionMovement = (leftDirection + _collisionDirection * 4f) * (_speed * 0.0005f / 12f);
 					_collisionRotation.y = -1;
 				}
 
 				_isCollidingHard = true;
 				// The tilt grows as the two side distances get closer, capped at 15. Equal
 				// distances divide by zero, giving infinity, which the clamp turns into 15.
-				_collisionRotation.x = Mathf.Clamp((1f / Mathf.Abs(rayHit.distance / 12f - rayHit1.distance / 12f)) * 20f, 0, 15f);
+				_collisionRotation.x = Mathf.Clamp((1f / Mathf.Abs(rightHit.distance / 12f - leftHit.distance / 12f)) * 20f, 0, 15f);
 			}
 			else
 			{
@@ -455,7 +454,7 @@ public class PodController : MonoBehaviour
 			return;
 		}
 
-		GameObject newPod = (GameObject)Instantiate(vehicleSelectData.Vehicles[index].Prefab);
+		GameObject newPod = Instantiate(vehicleSelectData.Vehicles[index].Prefab);
 		newPod.transform.parent = _podContainer;
 		newPod.name = podName;
 		newPod.transform.localScale = Vector3.one * 0.008f;
