@@ -20,8 +20,8 @@ public class PodAIController : MonoBehaviour {
     float _speed;
     float _yaw;
     float _smoothedYaw;
-    float boostenemyoffset;
-    float boostenemy = 1.0f;
+    float _enemyBoostOffset;
+    float _enemyBoost = 1.0f;
     bool _eliminated;
     int _currentLap = 1;
     bool _isNextLapValid;
@@ -50,7 +50,6 @@ public class PodAIController : MonoBehaviour {
             return;
         }
 
-        int playerPosition = _raceManager.TotalPlayers - _raceManager.PlayerPosition;
         if (_raceManager.RacingInProgress && _eliminated == false) {
             // Speed rises by _acceleration per second up to _maxSpeed. With the defaults, 30 per
             // second reaches 150 in 5 seconds.
@@ -94,7 +93,7 @@ public class PodAIController : MonoBehaviour {
         // This sets _smoothedYaw equal to _yaw, so the heading follows the yaw directly.
         _smoothedYaw -= (_smoothedYaw - _yaw);
 
-        float speed = _speed + boostenemyoffset;
+        float speed = _speed + _enemyBoostOffset;
         Vector3 direction = new Vector3(Mathf.Sin(_smoothedYaw * Mathf.Deg2Rad), 0f, Mathf.Cos(_smoothedYaw * Mathf.Deg2Rad));
         Vector3 position = direction * speed;
         // Gravity is added to the velocity before scaling by deltaTime, keeping the controller
