@@ -92,7 +92,7 @@ public class AdvertManager : SingletonBaseBehavior<AdvertManager>
 		OnAdFailed = null;
 
 		AdmobAdAgent.OnFailedToReceiveAdInterstitial -= AdmobAdAgentOnOnFailedToReceiveAdInterstitial;
-		AdmobAdAgent.OnPresentScreenInterstitial -= AdmobAdAdgentOnPresentScreenInterstitial;
+		AdmobAdAgent.OnPresentScreenInterstitial -= AdmobAdAgentOnPresentScreenInterstitial;
 		AdmobAdAgent.OnFailedToReceiveAd -= AdmobAdAgentOnOnFailedToReceiveAd;
 		AdmobAdAgent.OnAdShown -= AdmobAdAgentOnOnAdShown;
 	}
@@ -117,7 +117,7 @@ public class AdvertManager : SingletonBaseBehavior<AdvertManager>
 
 		// Handlers are attached before Init so that results raised during Init are not missed.
 		AdmobAdAgent.OnFailedToReceiveAdInterstitial += AdmobAdAgentOnOnFailedToReceiveAdInterstitial;
-		AdmobAdAgent.OnPresentScreenInterstitial += AdmobAdAdgentOnPresentScreenInterstitial;
+		AdmobAdAgent.OnPresentScreenInterstitial += AdmobAdAgentOnPresentScreenInterstitial;
 		AdmobAdAgent.OnFailedToReceiveAd += AdmobAdAgentOnOnFailedToReceiveAd;
 		AdmobAdAgent.OnAdShown += AdmobAdAgentOnOnAdShown;
 
@@ -146,7 +146,7 @@ public class AdvertManager : SingletonBaseBehavior<AdvertManager>
 			OnAdShown(null, new AdSuccessMessage(false, "Admob Banner"));
 	}
 
-	private void AdmobAdAdgentOnPresentScreenInterstitial ()
+	private void AdmobAdAgentOnPresentScreenInterstitial ()
 	{
 		if(OnAdShown != null)
 			OnAdShown(null, new AdSuccessMessage(false, "Admob Interstitial"));

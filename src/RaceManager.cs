@@ -70,8 +70,8 @@ public class RaceManager : MonoBehaviour
 
 		StartCoroutine(StartRaceWithDelay(_startRaceDelay));
 
-		_levelManager = SingletonBaseBehavior<LevelManager>.Instance;
-		_advertManager = SingletonBaseBehavior<AdvertManager>.Instance;
+		_levelManager = LevelManager.Instance;
+		_advertManager = AdvertManager.Instance;
 	}
 
 	/// <summary>
@@ -79,7 +79,7 @@ public class RaceManager : MonoBehaviour
 	/// </summary>
 	private void Update()
 	{
-		if (_inGameScreen.IsActive && SingletonBaseBehavior<InputManager>.Instance.CurrentGameInput.Pause)
+		if (_inGameScreen.IsActive && InputManager.Instance.CurrentGameInput.Pause)
 		{
 			Pause();
 		}
@@ -280,36 +280,36 @@ public class RaceManager : MonoBehaviour
 		int waypointIndex = _podController.CurrentWaypoint.Index;
 		float distanceToWaypoint = _podController.CurrentWaypoint.DistanceToTarget(_podController.transform);
 
-		foreach (PodAIController aiContoller in _podAiControllers)
+		foreach (PodAIController aiController in _podAiControllers)
 		{
-			if (aiContoller.CurrentWaypoint == null)
+			if (aiController.CurrentWaypoint == null)
 			{
 				continue;
 			}
 
 			// Ranking compares the lap first, then the waypoint index, then the distance to the
 			// waypoint's target. A tie on distance keeps the player ahead.
-			if (aiContoller.CurrentLap < currentLap)
+			if (aiController.CurrentLap < currentLap)
 			{
 				continue;
 			}
-			else if (aiContoller.CurrentLap > currentLap)
-			{
-				_playerPosition++;
-				continue;
-			}
-
-			if (aiContoller.CurrentWaypoint.Index < waypointIndex)
-			{
-				continue;
-			}
-			else if (aiContoller.CurrentWaypoint.Index > waypointIndex)
+			else if (aiController.CurrentLap > currentLap)
 			{
 				_playerPosition++;
 				continue;
 			}
 
-			float aiDistanceToWaypoint = aiContoller.CurrentWaypoint.DistanceToTarget(aiContoller.transform);
+			if (aiController.CurrentWaypoint.Index < waypointIndex)
+			{
+				continue;
+			}
+			else if (aiController.CurrentWaypoint.Index > waypointIndex)
+			{
+				_playerPosition++;
+				continue;
+			}
+
+			float aiDistanceToWaypoint = aiController.CurrentWaypoint.DistanceToTarget(aiController.transform);
 			if (aiDistanceToWaypoint < distanceToWaypoint)
 			{
 				_playerPosition++;
